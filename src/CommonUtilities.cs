@@ -60,13 +60,13 @@ namespace GrapeCity.Bootstrapper
         /// </summary>
         public static void CheckOSNeed64Bit(GCBootstrapperApplication gcba)
         {
-            if (!Misc.IsOS64Bit())
+            if (!Util.Isx64OS())
             {
                 MessageBox.Show("不支持在32位操作系统上安装活字格，请在64位操作系统上安装！", "活字格设计器", MessageBoxButton.OK, MessageBoxImage.Error);
                 try
                 {
-                    GCBootstrapperApplication.AddLog(LogLevel.Verbose, "Check:" + nameof(GCBootstrapperApplication) + "." + nameof(GCBootstrapperApplication.Run) + "():NotSupport32Bit");
-                    GCBootstrapperApplication.AddLog(LogLevel.Verbose, "Check:" + nameof(GCBootstrapperApplication) + "." + nameof(GCBootstrapperApplication.Run) + "():" + "BeforeEngineQuit");
+                    GCBootstrapperApplication.AddLog(LogLevel.Verbose, "Check:" + nameof(GCBootstrapperApplication) + "." + "Run" + "():NotSupport32Bit");
+                    GCBootstrapperApplication.AddLog(LogLevel.Verbose, "Check:" + nameof(GCBootstrapperApplication) + "." + "Run" + "():" + "BeforeEngineQuit");
                     if (gcba.Engine != null)
                     {
                         if (GCBootstrapperApplication.Model != null)
@@ -79,7 +79,7 @@ namespace GrapeCity.Bootstrapper
                         }
                     }
 
-                    GCBootstrapperApplication.AddLog(LogLevel.Verbose, "Check:" + nameof(GCBootstrapperApplication) + "." + nameof(GCBootstrapperApplication.Run) + "():" + "AfterEngineQuit");
+                    GCBootstrapperApplication.AddLog(LogLevel.Verbose, "Check:" + nameof(GCBootstrapperApplication) + "." + "Run" + "():" + "AfterEngineQuit");
                 }
                 catch
                 {

@@ -472,7 +472,7 @@ namespace GrapeCity.Bootstrapper
                 using (Process p = Process.GetCurrentProcess())
                 {
                     bool retVal;
-                    if (!Win32Native.IsWow64Process(p.Handle, out retVal))
+                    if (!NativeMethods.IsWow64Process(p.Handle, out retVal))
                     {
                         return false;
                     }

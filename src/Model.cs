@@ -5,13 +5,14 @@ using System.Reflection;
 using System.Security;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using System.IO;
+using DortaLioApplication = GrapeCity.Bootstrapper.GCBootstrapperApplication;
 
 namespace GrapeCity.Bootstrapper
 {
     /// <summary>
     /// Model for the DortaLio.
     /// </summary>
-    public class Model
+    public partial class Model
     {
         /// <summary>
         /// Keys of Burn engine variables. The values live in the engine rather than in fields, so
@@ -110,23 +111,6 @@ namespace GrapeCity.Bootstrapper
         /// Gets the Bootstrap Engine.
         /// </summary>
         public Engine Engine { get { return this.Bootstrapper.Engine; } }
-
-        /// <summary>
-        /// Gets or sets the install path of the application.
-        /// </summary>
-        public string InstallPath
-        {
-            get
-            {
-                DortaLioApplication.AddLog(LogLevel.Verbose, "Get InstallPath");
-                return this.Engine.StringVariables[BurnBundleLayoutDirectoryVariable];
-            }
-            set
-            {
-                DortaLioApplication.AddLog(LogLevel.Verbose, "Set InstallPath");
-                this.Engine.StringVariables[BurnBundleLayoutDirectoryVariable] = value;
-            }
-        }
 
         /// <summary>
         /// Gets or sets the result of the upgrade.

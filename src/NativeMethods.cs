@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using DortaLioApplication = GrapeCity.Bootstrapper.GCBootstrapperApplication;
 namespace GrapeCity.Bootstrapper
 {   
     /// <summary>
@@ -44,6 +45,9 @@ namespace GrapeCity.Bootstrapper
 
         [DllImport("User32.dll", SetLastError = true)]
         internal static extern bool DestroyIcon(IntPtr handle);
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern bool IsWow64Process(IntPtr hProcess, out bool wow64Process);
 
         public static ImageSource GetDisabledShieldImage()
         {

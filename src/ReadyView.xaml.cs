@@ -1,4 +1,5 @@
 using System.Windows;
+using DortaLioApplication = GrapeCity.Bootstrapper.GCBootstrapperApplication;
 
 namespace GrapeCity.Bootstrapper
 {

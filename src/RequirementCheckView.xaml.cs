@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+using DortaLioApplication = GrapeCity.Bootstrapper.GCBootstrapperApplication;
 
 namespace GrapeCity.Bootstrapper
 {

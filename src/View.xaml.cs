@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Threading;
 using System.Linq;
 using System.Windows.Controls;
+using System.Windows.Media.Animation;
 
 namespace GrapeCity.Bootstrapper
 {
@@ -55,6 +56,7 @@ namespace GrapeCity.Bootstrapper
 
                 // Must run before NavigationListBox and PART_Content are used below.
                 InitializeComponent();
+                this.InitStoryboard();
                 this.Title = "Wyn Enterprise";
                 if(GCBootstrapperApplication.ViewModel.State == InstallStateEnum.DetectedPresent)
                 {
@@ -89,6 +91,12 @@ namespace GrapeCity.Bootstrapper
         
         //缓存已经展示的页面，在进行切换业务时，可以保存界面的状态
         public static readonly ListDictionary ViewDic = new ListDictionary();
+
+        private ViewTypeEnum _NewViewType;
+        private Storyboard _SlideIn;
+        private Thickness _SlideInThickness;
+        private Storyboard _SlideOut;
+        private Thickness _SlideOutThickness;
 
 
         #region  GetView
@@ -175,6 +183,17 @@ namespace GrapeCity.Bootstrapper
                 GCBootstrapperApplication.AddLog(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose,"Enter:View.ShowView():" + view.ToString());
                 GCBootstrapperApplication.AddLog(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose,"check:View.ShowView():GetNewView");
                 UserControl currentView = GetView(view);
+                UserControl _OldView = PART_Content.GetValue(ContentPresenter.ContentProperty) as UserControl;
+                // A page change first slides the old page out; SlideOut_Completed calls ShowView
+                // again with no page shown, and only that call updates the side list.
+                if (_OldView != null)
+                {
+                    _OldView.Loaded -= View_Loaded;
+                    _NewViewType = view;
+                    UnloadView(_OldView);
+                    return;
+                }
+                currentView.Loaded += View_Loaded;
                 this.PART_Content.Content = currentView;
                 // The constructor chooses a list only for install and upgrade. In the maintenance
                 // path the first view shown while no list is set decides which list is used, and
@@ -217,6 +236,50 @@ namespace GrapeCity.Bootstrapper
                 GCBootstrapperApplication.AddLog(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose, "Show view expection. " + ex.Message + " \r\n " + ex.StackTrace + ":");
             }
             
+        }
+
+        void InitStoryboard()
+        {
+            _SlideIn = new Storyboard();
+            ThicknessAnimation _SlideInAnimation = new ThicknessAnimation();
+            _SlideInAnimation.Duration = new Duration(new TimeSpan(0, 0, 0, 0, 500));
+
+            _SlideInThickness = new Thickness(500, 0, -500, 0);
+            _SlideInAnimation.From = _SlideInThickness;
+            _SlideInAnimation.To = new Thickness(0);
+            _SlideInAnimation.DecelerationRatio = 0.8;
+
+            Storyboard.SetTargetProperty(_SlideInAnimation, new PropertyPath("Margin"));
+            _SlideIn.Children.Add(_SlideInAnimation);
+
+
+            _SlideOut = new Storyboard();
+            ThicknessAnimation _SlideOutAnimation = new ThicknessAnimation();
+            _SlideOutAnimation.Duration = new Duration(new TimeSpan(0, 0, 0, 0, 400));
+
+            _SlideOutAnimation.From = new Thickness(0);
+            _SlideOutThickness = new Thickness(-500, 0, 500, 0);
+            _SlideOutAnimation.To = _SlideOutThickness;
+            _SlideOutAnimation.DecelerationRatio = 1;
+            Storyboard.SetTargetProperty(_SlideOutAnimation, new PropertyPath("Margin"));
+            _SlideOut.Completed += SlideOut_Completed;
+            _SlideOut.Children.Add(_SlideOutAnimation);
+        }
+
+        private void UnloadView(UserControl view)
+        {
+            _SlideOut.Begin(PART_Content);
+        }
+
+        private void View_Loaded(object sender, RoutedEventArgs e)
+        {
+            _SlideIn.Begin(PART_Content);
+        }
+
+        private void SlideOut_Completed(object sender, EventArgs e)
+        {
+            PART_Content.Content = null;
+            ShowView(_NewViewType);
         }
         #endregion
 

@@ -3,7 +3,6 @@ using System.Windows;
 using Message = System.Tuple<System.Type, string, object[]>;
 
 namespace GrapeCity.Bootstrapper {
-    public delegate void ViewChangedEventHandler(object sender, ViewChangeEventArgs e);
     /// <summary>
     /// Lists the wizard views; members take implicit values from zero, so inserting one renumbers
     /// every later view.
@@ -14,6 +13,6 @@ namespace GrapeCity.Bootstrapper {
         Check,
         Upgrade,
         UserRegistration, DatabaseOptions, DependenciesList, ChooseComponent, ChooseMode, Credential,
-        ConfigurateInformation
+        ConfigurateInformation, InstallVersionSelect
     }
 }

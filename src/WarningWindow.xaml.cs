@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
 
@@ -35,6 +36,7 @@ namespace GrapeCity.Bootstrapper
             if (showContinue)
             {
                 continueButton.Visibility = Visibility.Visible;
+                this.readyImage.Source = new BitmapImage(new Uri("pack://application:,,,/GrapeCity.Bootstrapper;component/Resources/warning.png", UriKind.RelativeOrAbsolute));
             }
             else
             {

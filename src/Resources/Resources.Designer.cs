@@ -149,6 +149,18 @@ namespace GrapeCity.Bootstrapper.Resources {
             }
         }
         
+        public static string text_Complete {
+            get {
+                return ResourceManager.GetString("text_Complete", resourceCulture);
+            }
+        }
+        
+        public static string text_CotWorkerSoloInstall_Description {
+            get {
+                return ResourceManager.GetString("text_CotWorkerSoloInstall_Description", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to CPU.
         /// </summary>
@@ -330,6 +342,24 @@ namespace GrapeCity.Bootstrapper.Resources {
             }
         }
         
+        public static string text_Database_Options_tip1 {
+            get {
+                return ResourceManager.GetString("text_Database_Options_tip1", resourceCulture);
+            }
+        }
+        
+        public static string text_Database_Options_tip2 {
+            get {
+                return ResourceManager.GetString("text_Database_Options_tip2", resourceCulture);
+            }
+        }
+        
+        public static string text_Database_Options_tip3 {
+            get {
+                return ResourceManager.GetString("text_Database_Options_tip3", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to If you are already running a database server,then select the installed database you would like Wyn Enterprise to use.
         ///If you would like to use the built-in database,select Install a new database instance.
@@ -386,12 +416,24 @@ namespace GrapeCity.Bootstrapper.Resources {
             }
         }
         
+        public static string text_Encryption {
+            get {
+                return ResourceManager.GetString("text_Encryption", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to Environment Requirement.
         /// </summary>
         public static string text_Environmental_Requirement {
             get {
                 return ResourceManager.GetString("text_Environmental_Requirement", resourceCulture);
+            }
+        }
+        
+        public static string text_FinishInstall {
+            get {
+                return ResourceManager.GetString("text_FinishInstall", resourceCulture);
             }
         }
         
@@ -410,6 +452,12 @@ namespace GrapeCity.Bootstrapper.Resources {
         public static string text_FinishInstall2 {
             get {
                 return ResourceManager.GetString("text_FinishInstall2", resourceCulture);
+            }
+        }
+        
+        public static string text_FinishInstall_Description {
+            get {
+                return ResourceManager.GetString("text_FinishInstall_Description", resourceCulture);
             }
         }
         
@@ -437,6 +485,12 @@ namespace GrapeCity.Bootstrapper.Resources {
         public static string text_FinishUpgrade {
             get {
                 return ResourceManager.GetString("text_FinishUpgrade", resourceCulture);
+            }
+        }
+        
+        public static string text_FinishUpgrade_Description {
+            get {
+                return ResourceManager.GetString("text_FinishUpgrade_Description", resourceCulture);
             }
         }
         
@@ -572,12 +626,24 @@ namespace GrapeCity.Bootstrapper.Resources {
             }
         }
         
+        public static string text_Install_Custom {
+            get {
+                return ResourceManager.GetString("text_Install_Custom", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to Email.
         /// </summary>
         public static string text_Install_email {
             get {
                 return ResourceManager.GetString("text_Install_email", resourceCulture);
+            }
+        }
+        
+        public static string text_Install_Now {
+            get {
+                return ResourceManager.GetString("text_Install_Now", resourceCulture);
             }
         }
         
@@ -825,6 +891,12 @@ namespace GrapeCity.Bootstrapper.Resources {
             }
         }
         
+        public static string text_Ready_Message1_2 {
+            get {
+                return ResourceManager.GetString("text_Ready_Message1_2", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to The installation wizard is ready to begin configuration process. Click Install to continue. Click Back to exit the Configuration Wizard..
         /// </summary>
@@ -958,6 +1030,24 @@ namespace GrapeCity.Bootstrapper.Resources {
         public static string text_RequirementCheck {
             get {
                 return ResourceManager.GetString("text_RequirementCheck", resourceCulture);
+            }
+        }
+        
+        public static string text_Restart {
+            get {
+                return ResourceManager.GetString("text_Restart", resourceCulture);
+            }
+        }
+        
+        public static string text_RestartLater {
+            get {
+                return ResourceManager.GetString("text_RestartLater", resourceCulture);
+            }
+        }
+        
+        public static string text_Restart_Text {
+            get {
+                return ResourceManager.GetString("text_Restart_Text", resourceCulture);
             }
         }
         
