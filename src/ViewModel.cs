@@ -431,10 +431,32 @@ namespace GrapeCity.Bootstrapper
             return SettingsText("Execute_Package_" + packageId) ?? this.ActionText(Settings.CON_Message5, Settings.CON_Message6, Settings.CON_Message7);
         }
 
+        /// <summary>
+        /// The Settings texts that are looked up by name. They are listed, not reflected on:
+        /// reflecting on Settings loads its colour fields, which need WPF.
+        /// </summary>
+        private static readonly Dictionary<string, string> SettingsTexts = new Dictionary<string, string>
+        {
+            { nameof(Settings.CON_Message_Error_5), Settings.CON_Message_Error_5 },
+            { nameof(Settings.CON_Message_Error_643), Settings.CON_Message_Error_643 },
+            { nameof(Settings.CON_Message_Error_643_Uninstall), Settings.CON_Message_Error_643_Uninstall },
+            { nameof(Settings.CON_Message_Error_13EC), Settings.CON_Message_Error_13EC },
+            { nameof(Settings.CON_Message_Error_17), Settings.CON_Message_Error_17 },
+            { nameof(Settings.CON_Message_Error_80240017), Settings.CON_Message_Error_80240017 },
+            { nameof(Settings.CON_Message_Error_80072EFD), Settings.CON_Message_Error_80072EFD },
+            { nameof(Settings.CON_Message_Error_80070666), Settings.CON_Message_Error_80070666 },
+            { nameof(Settings.CON_Message_Error_80072EE7), Settings.CON_Message_Error_80072EE7 },
+            { nameof(Settings.Execute_Package_Netfx), Settings.Execute_Package_Netfx },
+            { nameof(Settings.Execute_Package_Netcore64), Settings.Execute_Package_Netcore64 },
+            { nameof(Settings.Execute_Package_KB2999226), Settings.Execute_Package_KB2999226 },
+            { nameof(Settings.Execute_Package_KB2533623), Settings.Execute_Package_KB2533623 },
+            { nameof(Settings.Execute_Package_vc), Settings.Execute_Package_vc },
+        };
+
         private static string SettingsText(string name)
         {
-            var field = typeof(Settings).GetField(name);
-            return field == null ? null : (string)field.GetValue(null);
+            string text;
+            return SettingsTexts.TryGetValue(name, out text) ? text : null;
         }
 
         /// <summary>
