@@ -184,17 +184,19 @@ namespace GrapeCity.Bootstrapper
                 GCBootstrapperApplication.AddLog(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose,"check:View.ShowView():GetNewView");
                 UserControl currentView = GetView(view);
                 UserControl _OldView = PART_Content.GetValue(ContentPresenter.ContentProperty) as UserControl;
-                // A page change first slides the old page out; SlideOut_Completed calls ShowView
-                // again with no page shown, and only that call updates the side list.
+                // A shown page slides out first and SlideOut_Completed puts in the page asked for
+                // last; the side list below is updated at once, for every page asked for.
                 if (_OldView != null)
                 {
                     _OldView.Loaded -= View_Loaded;
                     _NewViewType = view;
                     UnloadView(_OldView);
-                    return;
                 }
-                currentView.Loaded += View_Loaded;
-                this.PART_Content.Content = currentView;
+                else
+                {
+                    currentView.Loaded += View_Loaded;
+                    this.PART_Content.Content = currentView;
+                }
                 // The constructor chooses a list only for install and upgrade. In the maintenance
                 // path the first view shown while no list is set decides which list is used, and
                 // later views keep it.
@@ -278,8 +280,9 @@ namespace GrapeCity.Bootstrapper
 
         private void SlideOut_Completed(object sender, EventArgs e)
         {
-            PART_Content.Content = null;
-            ShowView(_NewViewType);
+            UserControl _NewView = GetView(_NewViewType);
+            _NewView.Loaded += View_Loaded;
+            PART_Content.Content = _NewView;
         }
         #endregion
 
