@@ -115,53 +115,39 @@ namespace BurnStub
         public void Detect(IntPtr hwndParent)
         {
             var app = this.Application;
-            int status = 0;
-            if (app.OnDetectBegin(this.BundleInstalled, this.Packages.Count) == Result.Cancel)
+            bool cancelled = app.OnDetectBegin(this.BundleInstalled, this.Packages.Count) == Result.Cancel
+                || this.RelatedBundles.Any(b => app.OnDetectRelatedBundle(b.Id, RelationType.Upgrade, string.Empty, true, Engine.VersionToLong(b.Version), b.Operation) == Result.Cancel);
+            foreach (var package in this.Packages)
             {
-                status = E_CANCELLED;
-            }
-            foreach (var bundle in this.RelatedBundles.Where(b => status == 0))
-            {
-                if (app.OnDetectRelatedBundle(bundle.Id, RelationType.Upgrade, string.Empty, true, Engine.VersionToLong(bundle.Version), bundle.Operation) == Result.Cancel)
+                cancelled = cancelled || app.OnDetectPackageBegin(package.Id) == Result.Cancel;
+                if (cancelled)
                 {
-                    status = E_CANCELLED;
-                }
-            }
-            foreach (var package in this.Packages.Where(p => status == 0))
-            {
-                if (app.OnDetectPackageBegin(package.Id) == Result.Cancel)
-                {
-                    status = E_CANCELLED;
                     break;
                 }
                 app.OnDetectPackageComplete(package.Id, 0, package.Installed ? PackageState.Present : PackageState.Absent);
             }
-            app.OnDetectComplete(status);
+            app.OnDetectComplete(cancelled ? E_CANCELLED : 0);
         }
 
         public void Plan(LaunchAction action)
         {
             var app = this.Application;
-            int status = 0;
             this.plannedAction = action;
             this.requested.Clear();
-            if (app.OnPlanBegin(this.Packages.Count) == Result.Cancel)
-            {
-                status = E_CANCELLED;
-            }
-            foreach (var package in this.Packages.Where(p => status == 0))
+            bool cancelled = app.OnPlanBegin(this.Packages.Count) == Result.Cancel;
+            foreach (var package in this.Packages)
             {
                 var state = action == LaunchAction.Uninstall ? RequestState.Absent : RequestState.Present;
-                if (app.OnPlanPackageBegin(package.Id, ref state) == Result.Cancel)
+                cancelled = cancelled || app.OnPlanPackageBegin(package.Id, ref state) == Result.Cancel;
+                if (cancelled)
                 {
-                    status = E_CANCELLED;
                     break;
                 }
                 this.requested[package.Id] = state;
                 var execute = this.Changes(package) ? (package.Installed ? ActionState.Uninstall : ActionState.Install) : ActionState.None;
                 app.OnPlanPackageComplete(package.Id, 0, package.Installed ? PackageState.Present : PackageState.Absent, state, execute, ActionState.None);
             }
-            app.OnPlanComplete(status);
+            app.OnPlanComplete(cancelled ? E_CANCELLED : 0);
         }
 
         /// <summary>
